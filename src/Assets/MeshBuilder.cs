@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Assets {
+    /// <summary>
+    /// No members.
+    /// </summary>
+    public class MeshBuilder {
+
+      
+
+    }
+}
