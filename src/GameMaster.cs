@@ -383,7 +383,7 @@ public class GameMaster : MonoBehaviour {
 		// UI BUTTONS -----------------
 		UICommand cmd = uiManager.getNextCommand();
 		if (cmd != null) {
-			if (cmd.getCommandType () == UICommandType.RETRY) {
+			if (cmd.getCommandType () == UICommandType.RESTART) {
 				
 				// Retrying a campaign starts a new run at level 1 with total depth reset.
 				if (gameMode == GameMode.CAMPAIGN) {

@@ -169,10 +169,10 @@ namespace Assets{
                     }
                     
             
-                    // In FREE mode, every swipesPerShift-th swipe starts a shift. With 7 per
+                    // In ZEN mode, every swipesPerShift-th swipe starts a shift. With 7 per
                     // shift, the 7th swipe sets STARTSHIFT and restarts the count. A count of 0
                     // never triggers a shift.
-                    if (gameMode == GameMode.FREE && swipeCount != 0 && swipeCount % swipesPerShift == 0){
+                    if (gameMode == GameMode.ZEN && swipeCount != 0 && swipeCount % swipesPerShift == 0){
                         actionFlag = ActionFlag.STARTSHIFT;
                         swipeCount = 0;
                     } else {

@@ -629,7 +629,7 @@ namespace Assets {
             // open.
             if (!this.paused && !panelOpen) {
                 if (eventManager.gameState == GameState.READY) {
-                    if (eventManager.getActionFlag() == ActionFlag.SHIFTSCREEN)
+                    if (eventManager.getActionFlag() == ActionFlag.STARTSHIFT)
                         this.shiftScreenUp();
                     if (eventManager.getActionFlag() == ActionFlag.CHECKGAMEOVER)
                         eventManager.completeGameOverCheck(this.gameOver());
