@@ -111,6 +111,10 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random generator = new System.Random ();
 
+		public static void InitState (int seed) {
+			generator = new System.Random (seed);
+		}
+
 		/// <summary>
 		/// From min up to but not including max; min when max is not above it.
 		/// </summary>
