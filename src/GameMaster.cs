@@ -204,6 +204,7 @@ public class GameMaster : MonoBehaviour {
 		uiManager.resetBlocker ();
 
 		hexManager.quit ();
+		hexManager = null;
 
 		persistenceManager.addToSwipeTotal (newHexesSwiped);
 		newHexesSwiped = 0;
