@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Assets;
 using UnityEngine;
 using Xunit;
@@ -10,6 +14,11 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable {
 
+	/// <summary>
+	/// The static fields of the game, the stand-ins and the host as a new process has them.
+	/// </summary>
+	static List<(FieldInfo, object)> initial;
+
 	protected GameTest () {
 		File.Delete (PlayerPrefs.path);
 		relaunch ();
@@ -19,20 +28,24 @@ public abstract class GameTest : IDisposable {
 	/// A new launch that keeps the stored PlayerPrefs, and runs its first frame as the host does.
 	/// </summary>
 	protected static void relaunch (bool autoTest = false) {
-		reinitialise (true);
-		Scene.build ();
-		reinitialise (false);
-		GameMaster.AUTO_TEST = autoTest;
-		Player.frame ();
-	}
-
-	static void reinitialise (bool stubs) {
-		foreach (Type t in typeof (GameMaster).Assembly.GetTypes ()) {
-			bool stub = t.Namespace != null && (t.Namespace.StartsWith ("UnityEngine") || t.Namespace.StartsWith ("GoogleMobileAds"));
-			if (stub == stubs && t.TypeInitializer != null && !t.ContainsGenericParameters) {
-				t.TypeInitializer.Invoke (null, null);
+		if (initial == null) {
+			// The resources come first: the game's classes load them as their statics start.
+			Scene.build ();
+			initial = new[] { typeof (GameMaster).Assembly, typeof (Host).Assembly }.SelectMany (a => a.GetTypes ())
+				.Where (t => !t.ContainsGenericParameters)
+				.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				.Where (f => !f.IsLiteral && !f.IsInitOnly).Select (f => (f, f.GetValue (null))).ToList ();
+		}
+		foreach ((FieldInfo f, object value) in initial) {
+			if (value is ICollection && !(value is Array)) {
+				value.GetType ().GetMethod ("Clear").Invoke (value, null);
+			} else {
+				f.SetValue (null, value);
 			}
 		}
+		Scene.build ();
+		GameMaster.AUTO_TEST = autoTest;
+		Player.frame ();
 	}
 
 	protected static void run (params string[] commands) {
@@ -43,6 +56,82 @@ public abstract class GameTest : IDisposable {
 
 	protected static void startZen () {
 		run ("click ZenModeButton", "click NextInstructionButton", "click NextInstructionButton", "click CloseInstructionsButton");
+	}
+
+	/// <summary>
+	/// Runs frames until the board is still: the game drops to 15 frames a second once it is READY.
+	/// </summary>
+	protected static void settle () {
+		run ("wait 1");
+		for (int i = 0; i < 300 && Application.targetFrameRate != 15; i++) {
+			run ("wait 1");
+		}
+	}
+
+	/// <summary>
+	/// A column whose hexes from row y up are plain and selectable, as many as asked.
+	/// </summary>
+	protected static int plainColumn (int y, int count = 3) {
+		return Enumerable.Range (0, 10).First (x => Enumerable.Range (y, count).All (r => plain (hexAt (x, r))));
+	}
+
+	/// <summary>
+	/// Three hexes of a column from row y up, made red.
+	/// </summary>
+	protected static Hex[] redThree (int x, int y) {
+		Hex[] chain = { hexAt (x, y), hexAt (x, y + 1), hexAt (x, y + 2) };
+		foreach (Hex h in chain) {
+			h.setHexType (HexType.RED);
+		}
+		return chain;
+	}
+
+	/// <summary>
+	/// Three neighbours along row y from column x, made red and selectable, even rubble.
+	/// </summary>
+	protected static Hex[] redRow (int x, int y, int count) {
+		Hex[] row = Enumerable.Range (x, count).Select (c => hexAt (c, y)).ToArray ();
+		foreach (Hex h in row) {
+			h.setHexType (HexType.RED);
+			h.setState (HexState.SELECTABLE, true);
+		}
+		return row;
+	}
+
+	protected static bool plain (Hex h) {
+		return h != null && h.getSpriteType () == SpriteType.HEX && h.getState (HexState.SELECTABLE);
+	}
+
+	/// <summary>
+	/// Colours the plain hexes so that no two neighbours match: no chain of three is left.
+	/// </summary>
+	protected static void colourWithoutChains () {
+		for (int x = 0; x < 10; x++) {
+			for (int y = 0; y < 14; y++) {
+				if (plain (hexAt (x, y))) {
+					hexAt (x, y).setHexType ((HexType)((y + 2 * (x % 2)) % 3));
+				}
+			}
+		}
+	}
+
+	protected static GameMaster gameMaster () {
+		return UnityEngine.Object.FindObjectsOfType<GameMaster> () [0];
+	}
+
+	protected static object field (object owner, string name) {
+		return owner.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue (owner);
+	}
+
+	protected static void setField (object owner, string name, object value) {
+		owner.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue (owner, value);
+	}
+
+	/// <summary>
+	/// The active UI lines that show prints, trimmed.
+	/// </summary>
+	protected static string[] screen () {
+		return Host.show ().Split ('\n').Select (line => line.Trim ()).ToArray ();
 	}
 
 	/// <summary>
@@ -59,12 +148,20 @@ public abstract class GameTest : IDisposable {
 	}
 
 	/// <summary>
-	/// Presses on the first hex, moves over the others and lets go, through the host's mouse input.
+	/// A mouse command of the host at the hex's place in the picture.
+	/// </summary>
+	protected static void touch (string verb, Hex h) {
+		(int c, int l) = Host.cellOf (h.transform.position);
+		run (verb + " " + c + " " + l);
+	}
+
+	/// <summary>
+	/// Presses on the first hex, moves over the others and lets go.
 	/// </summary>
 	protected static void swipe (params Hex[] chain) {
-		for (int i = 0; i < chain.Length; i++) {
-			(int c, int l) = Host.cellOf (chain [i].transform.position);
-			run ((i == 0 ? "down " : "move ") + c + " " + l);
+		touch ("down", chain [0]);
+		foreach (Hex h in chain.Skip (1)) {
+			touch ("move", h);
 		}
 		run ("up");
 	}

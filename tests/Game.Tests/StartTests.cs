@@ -8,14 +8,10 @@ public class StartTests : GameTest {
 	[Fact]
 	public void aSwipedChainOfThreeIsDeletedAndTheColumnFallsIntoItsPlace () {
 		startZen ();
-		int x = Enumerable.Range (0, 10).First (c => Enumerable.Range (3, 4).All (y => hexAt (c, y).getSpriteType () == SpriteType.HEX));
-		Hex[] chain = { hexAt (x, 3), hexAt (x, 4), hexAt (x, 5) };
+		int x = plainColumn (3, 4);
 		Hex above = hexAt (x, 6);
-		foreach (Hex h in chain) {
-			h.setHexType (HexType.RED);
-		}
-		swipe (chain);
-		run ("wait 40");
+		swipe (redThree (x, 3));
+		settle ();
 
 		Assert.Same (above, hexAt (x, 3));
 		Assert.Equal (140, Object.FindObjectsOfType<Hex> ().Length);
