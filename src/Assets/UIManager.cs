@@ -290,6 +290,7 @@ namespace Assets
 				Toggle toggle = colorblindToggle.GetComponent<Toggle> ();
 				bool on = toggle.isOn;
 				setToggle (toggle.gameObject.transform.GetChild (0).gameObject, on);
+				SettingsManager.colorblindMode = on;
 			} else if (b.name.Equals ("InterpolateMouseToggle")) {
 				Toggle toggle = interpolateMouseToggle.GetComponent<Toggle> ();
 				bool on = toggle.isOn;
