@@ -52,9 +52,12 @@ namespace UnityEngine {
 		}
 
 		public static void frame () {
-			double frameTime = Application.targetFrameRate > 0 ? 1.0 / Application.targetFrameRate : 0;
-			if (lastFrame >= 0 && lastFrame + frameTime > realTime) {
-				Thread.Sleep (TimeSpan.FromSeconds (lastFrame + frameTime - realTime));
+			// Android plays 30 frames a second while no rate is set; the first frame comes one frame
+			// after the scene is loaded.
+			double frameTime = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
+			double sleep = lastFrame < 0 ? frameTime : lastFrame + frameTime - realTime;
+			if (sleep > 0) {
+				Thread.Sleep (TimeSpan.FromSeconds (sleep));
 			}
 			double now = realTime;
 			Time.deltaTime = (float)(lastFrame < 0 ? frameTime : Math.Min (now - lastFrame, MAXIMUM_DELTA_TIME));
