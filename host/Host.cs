@@ -1,6 +1,7 @@
 // The start: builds the scene and plays it, one typed command a line, as a phone would play the
 // Unity scene. "show" prints the screen as text.
 using System;
+using System.IO;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,8 +26,16 @@ public static class Host {
 		}
 		Scene.build ();
 		Player.frame ();
+		play (Console.In);
+	}
+
+	/// <summary>
+	/// Runs the commands until quit, the game's own quit or the end of input, then saves the
+	/// PlayerPrefs as the app's quit does.
+	/// </summary>
+	public static void play (TextReader commands) {
 		string line;
-		while (!Player.quitRequested && (line = Console.ReadLine ()) != null) {
+		while (!Player.quitRequested && (line = commands.ReadLine ()) != null) {
 			run (line);
 		}
 		PlayerPrefs.Save ();

@@ -176,6 +176,6 @@ public abstract class GameTest : IDisposable {
 	}
 
 	public void Dispose () {
-		Assert.Empty (Player.errors);
+		Assert.True (Player.errors.Count == 0, string.Join ("\n", Player.errors));
 	}
 }
