@@ -20,6 +20,14 @@ public class StartScreenTests : GameTest {
 	}
 
 	[Fact]
+	public void aLaunchWidensTheCameraShowsTheScoreAndPlaysTheMenuMusic () {
+		Camera cam = Camera.main;
+		Assert.True (2f * cam.orthographicSize * cam.aspect >= 110f);
+		Assert.Equal ("0 floors", text ("Score"));
+		Assert.True (UnityEngine.Object.FindObjectsOfType<AudioSource> () [0].isPlaying);
+	}
+
+	[Fact]
 	public void statisticsShowWhatIsStored () {
 		foreach ((string key, int value) in new[] { ("to_tsh", 120), ("to_tb", 4), ("to_td", 9), ("ze_dd", 5), ("ti_dd", 6), ("ca_hl", 3), ("ca_dd", 8) }) {
 			PlayerPrefs.SetInt (key, value);
