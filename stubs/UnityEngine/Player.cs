@@ -47,7 +47,7 @@ namespace UnityEngine {
 		/// <summary>
 		/// Runs the action at the start of the next frame.
 		/// </summary>
-		public static void later (Action action) {
+		internal static void later (Action action) {
 			nextFrame.Add (action);
 		}
 
@@ -63,8 +63,8 @@ namespace UnityEngine {
 			Time.deltaTime = (float)(lastFrame < 0 ? frameTime : Math.Min (now - lastFrame, MAXIMUM_DELTA_TIME));
 			lastFrame = now;
 
-			List<Action> actions = nextFrame;
-			nextFrame = new List<Action> ();
+			Action[] actions = nextFrame.ToArray ();
+			nextFrame.Clear ();
 			foreach (Action action in actions) {
 				action ();
 			}
