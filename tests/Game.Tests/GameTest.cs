@@ -37,10 +37,9 @@ public abstract class GameTest : IDisposable {
 				.Where (f => !f.IsLiteral && !f.IsInitOnly).Select (f => (f, f.GetValue (null))).ToList ();
 		}
 		foreach ((FieldInfo f, object value) in initial) {
+			f.SetValue (null, value);
 			if (value is ICollection && !(value is Array)) {
 				value.GetType ().GetMethod ("Clear").Invoke (value, null);
-			} else {
-				f.SetValue (null, value);
 			}
 		}
 		Scene.build ();
@@ -69,9 +68,10 @@ public abstract class GameTest : IDisposable {
 	}
 
 	/// <summary>
-	/// A column whose hexes from row y up are plain and selectable, as many as asked.
+	/// A column whose hexes from row y up are plain and selectable, as many as asked: by default
+	/// three to swipe and the one above, so that no barrel falls onto the rubble.
 	/// </summary>
-	protected static int plainColumn (int y, int count = 3) {
+	protected static int plainColumn (int y, int count = 4) {
 		return Enumerable.Range (0, 10).First (x => Enumerable.Range (y, count).All (r => plain (hexAt (x, r))));
 	}
 

@@ -30,7 +30,7 @@ public class GamesTests : GameTest {
 	[Fact]
 	public void aSwipeTakesOnlyNeighboursOfItsColourShortensWhenItBacktracksAndUnderThreeIsCancelled () {
 		startZen ();
-		int x = plainColumn (3, 4);
+		int x = plainColumn (3);
 		Hex[] chain = redThree (x, 3);
 		Hex green = hexAt (x, 6);
 		green.setHexType (HexType.GREEN);
@@ -55,7 +55,7 @@ public class GamesTests : GameTest {
 		startZen ();
 		run ("click MenuButton", "click MainMenuButton", "click TimeTrialModeButton");
 		Assert.Equal (("10", "0:00"), (text ("ShiftsLeft"), text ("TimerText")));
-		int x = plainColumn (3, 4);
+		int x = plainColumn (3);
 		Hex[] chain = redThree (x, 3);
 		Hex above = hexAt (x, 6);
 		touch ("down", chain [0]);
@@ -70,7 +70,7 @@ public class GamesTests : GameTest {
 		settle ();
 		Assert.Same (above, hexAt (x, 4));
 
-		int top = plainColumn (11);
+		int top = plainColumn (11, 3);
 		Hex[] removed = redThree (top, 11);
 		touch ("down", removed [2]);
 		touch ("move", removed [1]);

@@ -8,7 +8,7 @@ public class StartTests : GameTest {
 	[Fact]
 	public void aSwipedChainOfThreeIsDeletedAndTheColumnFallsIntoItsPlace () {
 		startZen ();
-		int x = plainColumn (3, 4);
+		int x = plainColumn (3);
 		Hex above = hexAt (x, 6);
 		swipe (redThree (x, 3));
 		settle ();

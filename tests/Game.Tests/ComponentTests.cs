@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class ComponentTests : GameTest {
+
+	static int soundEffects () {
+		return Object.FindObjectsOfType<AudioSource> ().Count (source => source.name == "SoundEffect");
+	}
+
+	[Fact]
+	public void selectSoundsPlayHighOnPooledSourcesAndNotAtAllWithEffectsOff () {
+		startZen ();
+		int x = plainColumn (3, 6);
+		swipe (redThree (x, 3));
+		run ("wait 10");
+		Assert.Equal (3, soundEffects ());
+		AudioSource pop = Object.FindObjectsOfType<AudioSource> ().Last (source => source.name == "SoundEffect");
+		Assert.Equal ("pop", pop.clip.name);
+		Assert.InRange (pop.pitch, 2.5f, 3f);
+		settle ();
+		for (int y = 3; y < 6; y++) {
+			touch ("down", hexAt (x, y));
+			run ("up", "wait 5");
+		}
+		Assert.Equal (4, soundEffects ());
+
+		SettingsManager.soundEffects = false;
+		touch ("down", hexAt (x, 3));
+		Assert.Equal (4, soundEffects ());
+	}
+
+	[Fact]
+	public void anExplosionPlaysItsParticlesAndARaisedSoundUnlessEffectsAreOffAndGoesAfterFifteenFrames () {
+		GameObject explosion = Object.Instantiate (HexManager.explodePS);
+		run ("wait 1");
+		Assert.True (explosion.GetComponent<ParticleSystem> ().isPlaying);
+		Assert.True (explosion.GetComponent<AudioSource> ().isPlaying);
+		Assert.InRange (explosion.GetComponent<AudioSource> ().pitch, 1.5f, 3f);
+		run ("wait 13");
+		Assert.True (explosion != null);
+		run ("wait 1");
+		Assert.True (explosion == null);
+
+		SettingsManager.soundEffects = false;
+		Assert.False (Object.Instantiate (HexManager.explodePS).GetComponent<AudioSource> ().enabled);
+	}
+
+	[Fact]
+	public void musicPlaysRandomTracksOneAfterAnotherAndPausesResumesStopsAndGreetsTheMainMenu () {
+		PlayerPrefs.SetFloat ("s_mv", 0.4f);
+		GameObject player = new GameObject ("MusicPlayer");
+		AudioSource source = player.AddComponent<AudioSource> ();
+		MusicManager music = player.AddComponent<MusicManager> ();
+		music.tracks = new List<AudioClip> { new AudioClip ("first", 0.1f), new AudioClip ("second", 0.1f) };
+		music.mainMenuMusic = new AudioClip ("menu", 60f);
+		run ("wait 1");
+		Assert.Equal (0.4f, source.volume);
+
+		music.startMusic ();
+		Assert.Contains (source.clip, music.tracks);
+		run ("wait 10");
+		Assert.True (source.isPlaying);
+		music.pause ();
+		run ("wait 10");
+		Assert.False (source.isPlaying);
+		music.resume ();
+		Assert.True (source.isPlaying);
+		music.stop ();
+		run ("wait 10");
+		Assert.False (source.isPlaying);
+
+		SettingsManager.music = false;
+		music.enterMainMenu ();
+		Assert.Equal (("menu", false), (source.clip.name, source.isPlaying));
+		SettingsManager.music = true;
+		music.enterMainMenu ();
+		Assert.True (source.isPlaying);
+		music.setBaseVolume (0.7f);
+		Assert.Equal (0.7f, source.volume);
+	}
+
+	[Fact]
+	public void smallComponentsTimeOutTurnAndFillTheScreen () {
+		GameObject g = new GameObject ("Components");
+		g.AddComponent<DestroyAfter> ().destroyTime = 0.2f;
+		TimedDelete timed = g.AddComponent<TimedDelete> ();
+		timed.deleteTime = 0.2f;
+		HexAnimation spin = g.AddComponent<HexAnimation> ();
+		run ("wait 3");
+		Assert.False (timed.timeToDelete ());
+		Assert.NotNull (g.GetComponent<DestroyAfter> ());
+		Assert.Equal (0f, g.transform.eulerAngles.z);
+		spin.setState (true);
+		run ("wait 10");
+		Assert.True (timed.timeToDelete ());
+		Assert.Null (g.GetComponent<DestroyAfter> ());
+		Assert.Equal (3f, g.transform.eulerAngles.z, 3);
+
+		Transform background = Object.FindObjectsOfType<FullScreenImage> () [0].transform;
+		Assert.Equal (2f * Camera.main.orthographicSize, background.localScale.y, 3);
+	}
+
+	[Fact]
+	public void theSliderColoursItsHandleAndShowsTheFrameRateAndLevelCompleteLeadsToTheNextLevel () {
+		UIManager ui = Object.FindObjectsOfType<UIManager> () [0];
+		GameObject g = new GameObject ("FPSSlider");
+		Slider slider = g.AddComponent<Slider> ();
+		for (int i = 0; i < 3; i++) {
+			new GameObject ("Part").transform.parent = g.transform;
+		}
+		GameObject handle = new GameObject ("Handle");
+		handle.transform.parent = g.transform.GetChild (2);
+		Image image = handle.AddComponent<Image> ();
+		slider.value = 1f;
+		ui.registerSlider (slider);
+		Assert.Equal ((new Color (1f, 1f, 0f, 1f), true), (image.color, ui.frameRate.activeSelf));
+		slider.value = 0f;
+		ui.registerSlider (slider);
+		Assert.Equal ((new Color (94f / 255, 94f / 255, 120f / 255, 236f / 255), false), (image.color, ui.frameRate.activeSelf));
+
+		run ("click CampaignButton", "click StartLevelButton");
+		ui.openLevelCompletePanel ();
+		Assert.Contains ("LevelCompletePanel", screen ());
+		run ("click CompleteLevelButton", "wait 1");
+		Assert.DoesNotContain ("LevelCompletePanel", screen ());
+		Assert.Contains ("LevelTitle: Level 2", screen ());
+	}
+}
