@@ -166,6 +166,18 @@ public abstract class GameTest : IDisposable {
 		run ("up");
 	}
 
+	/// <summary>
+	/// What a command printed.
+	/// </summary>
+	protected static string printed (string command) {
+		StringWriter output = new StringWriter ();
+		TextWriter console = Console.Out;
+		Console.SetOut (output);
+		run (command);
+		Console.SetOut (console);
+		return output.ToString ();
+	}
+
 	protected static string text (string name) {
 		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text> ()) {
 			if (t.name == name) {

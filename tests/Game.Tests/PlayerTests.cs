@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Assets;
@@ -81,12 +80,7 @@ public class PlayerTests : GameTest {
 		Assert.True (clockFrozen ());
 		run ("key O");
 		Assert.False (board ().isPaused ());
-		StringWriter output = new StringWriter ();
-		TextWriter console = Console.Out;
-		Console.SetOut (output);
-		run ("key E");
-		Console.SetOut (console);
-		Assert.StartsWith ("GAMESTATE: READY deleting: 0 falling 0 bombs ", output.ToString ());
+		Assert.StartsWith ("GAMESTATE: READY deleting: 0 falling 0 bombs ", printed ("key E"));
 	}
 
 	[Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Assets;
@@ -108,12 +107,7 @@ public class StartScreenTests : GameTest {
 			quitAndRelaunch ();
 		}
 		Assert.Equal (5, PersistenceManager.getAppOpens ());
-		StringWriter output = new StringWriter ();
-		TextWriter console = Console.Out;
-		Console.SetOut (output);
-		run ("click RateMeButton");
-		Console.SetOut (console);
-		Assert.StartsWith ("(open URL market://details?id=", output.ToString ());
+		Assert.StartsWith ("(open URL market://details?id=", printed ("click RateMeButton"));
 	}
 
 	[Fact]

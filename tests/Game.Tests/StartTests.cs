@@ -1,4 +1,3 @@
-using System.Linq;
 using Assets;
 using UnityEngine;
 using Xunit;
