@@ -113,17 +113,19 @@ public static class Host {
 			int columns = Screen.width / BLOCK_WIDTH;
 			int lines = Screen.height / BLOCK_HEIGHT;
 			char[,] picture = new char[columns, lines];
+			void put (Vector3 position, char mark) {
+				(int c, int l) = cellOf (position);
+				if (c >= 0 && c < columns && l >= 0 && l < lines) {
+					picture [c, l] = mark;
+				}
+			}
 			foreach (SpriteRenderer piece in pieces) {
-				(int c, int l) = cellOf (piece.transform.position);
-				if (piece.sprite != null && c >= 0 && c < columns && l >= 0 && l < lines) {
-					picture [c, l] = letter (piece.sprite);
+				if (piece.sprite != null) {
+					put (piece.transform.position, letter (piece.sprite));
 				}
 			}
 			foreach (ParticleSystemManager effect in Object.FindObjectsOfType<ParticleSystemManager> ()) {
-				(int c, int l) = cellOf (effect.transform.position);
-				if (c >= 0 && c < columns && l >= 0 && l < lines) {
-					picture [c, l] = '*';
-				}
+				put (effect.transform.position, '*');
 			}
 			StringBuilder tens = new StringBuilder ("   ");
 			StringBuilder units = new StringBuilder ("   ");

@@ -28,7 +28,7 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// The components of type T on the active objects of the scene.
+		/// The first component of type T on each active object of the scene.
 		/// </summary>
 		public static T[] FindObjectsOfType<T> () where T : class {
 			List<T> found = new List<T> ();

@@ -94,17 +94,11 @@ namespace UnityEngine {
 		}
 	}
 
+	/// <summary>
+	/// Nothing is drawn, so a sprite's rectangle is not kept.
+	/// </summary>
 	public struct Rect {
-		public float x;
-		public float y;
-		public float width;
-		public float height;
-
 		public Rect (float x, float y, float width, float height) {
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
 		}
 	}
 

@@ -38,7 +38,7 @@ public class CampaignTests : GameTest {
 		Assert.All (Enumerable.Range (0, 10).Select (x => hexAt (x, 0).GetComponent<SpriteRenderer> ()), goal =>
 			Assert.Equal (("hex_yellow", new Color (1f, 0.7647059f, 0f, 1f)), (goal.sprite.texture.name, goal.color)));
 
-		swipe (redRow (3, 0, 3));
+		swipe (redRow (3, 0));
 		bool success = false;
 		for (int i = 0; i < 300 && text ("LevelTitle") == null; i++) {
 			run ("wait 1");
@@ -65,7 +65,7 @@ public class CampaignTests : GameTest {
 		Assert.Equal ((1, 0), (campaign ().getLevelParams ().getLevelNumber (), campaign ().getTotalDepth ()));
 		gameMaster ().startNextLevel ();
 		run ("click StartLevelButton");
-		swipe (redRow (3, 2, 3));
+		swipe (redRow (3, 2));
 		settle ();
 		colourWithoutChains ();
 		run ("wait 1");

@@ -89,8 +89,8 @@ public abstract class GameTest : IDisposable {
 	/// <summary>
 	/// Three neighbours along row y from column x, made red and selectable, even rubble.
 	/// </summary>
-	protected static Hex[] redRow (int x, int y, int count) {
-		Hex[] row = Enumerable.Range (x, count).Select (c => hexAt (c, y)).ToArray ();
+	protected static Hex[] redRow (int x, int y) {
+		Hex[] row = Enumerable.Range (x, 3).Select (c => hexAt (c, y)).ToArray ();
 		foreach (Hex h in row) {
 			h.setHexType (HexType.RED);
 			h.setState (HexState.SELECTABLE, true);

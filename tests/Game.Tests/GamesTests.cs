@@ -84,7 +84,7 @@ public class GamesTests : GameTest {
 	public void barrelsTouchingRubbleAndUraniumTouchingColourExplodeAndDigDeeper () {
 		SettingsManager.initialBombOdds = 1;
 		startZen ();
-		swipe (redRow (0, 3, 3));
+		swipe (redRow (0, 3));
 		bool exploded = false;
 		for (int i = 0; i < 300 && (i < 2 || Application.targetFrameRate != 15); i++) {
 			run ("wait 1");
@@ -111,7 +111,7 @@ public class GamesTests : GameTest {
 	/// A swipe that settles into a board with no chain of three; rubble blown away digs a floor.
 	/// </summary>
 	static void playToGameOver (bool digAFloor) {
-		swipe (digAFloor ? redRow (3, 2, 3) : redThree (plainColumn (3), 3));
+		swipe (digAFloor ? redRow (3, 2) : redThree (plainColumn (3), 3));
 		settle ();
 		colourWithoutChains ();
 		run ("wait 1");
