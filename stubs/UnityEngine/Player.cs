@@ -124,13 +124,15 @@ namespace UnityEngine {
 		}
 
 		internal static GameObject copy (GameObject original) {
+			int first = scene.Count;
 			GameObject g = copyTree (original, null);
 			g.name = original.name + "(Clone)";
-			foreach (MonoBehaviour b in components<MonoBehaviour> (g)) {
+			List<GameObject> copies = scene.GetRange (first, scene.Count - first);
+			foreach (MonoBehaviour b in components<MonoBehaviour> (copies)) {
 				b.awoken = true;
 				call (b, "Awake");
 			}
-			foreach (AudioSource source in components<AudioSource> (g)) {
+			foreach (AudioSource source in components<AudioSource> (copies)) {
 				if (source.playOnAwake) {
 					source.Play ();
 				}
@@ -167,17 +169,16 @@ namespace UnityEngine {
 		}
 
 		static List<MonoBehaviour> behaviours () {
-			return components<MonoBehaviour> (null);
+			return components<MonoBehaviour> (scene);
 		}
 
 		/// <summary>
-		/// The components of type T on active objects, in creation order, of the scene or of one
-		/// object's tree.
+		/// The components of type T on the active ones of the objects, in creation order.
 		/// </summary>
-		static List<T> components<T> (GameObject root) where T : Component {
+		static List<T> components<T> (List<GameObject> objects) where T : Component {
 			List<T> found = new List<T> ();
-			foreach (GameObject g in scene.ToArray ()) {
-				if (g.activeInHierarchy && (root == null || isInTree (g, root))) {
+			foreach (GameObject g in objects.ToArray ()) {
+				if (g.activeInHierarchy) {
 					foreach (Component c in g.components) {
 						if (c is T t) {
 							found.Add (t);
@@ -186,10 +187,6 @@ namespace UnityEngine {
 				}
 			}
 			return found;
-		}
-
-		static bool isInTree (GameObject g, GameObject root) {
-			return g == root || (g.transform.parent != null && isInTree (g.transform.parent.gameObject, root));
 		}
 
 		static void call (MonoBehaviour b, string method, params object[] args) {
