@@ -63,8 +63,10 @@ public class ComponentTests : GameTest {
 
 		music.startMusic ();
 		Assert.Contains (source.clip, music.tracks);
+		// The next track is long, so no clip ends while it is paused and resumed.
+		music.tracks = new List<AudioClip> { new AudioClip ("third", 60f) };
 		run ("wait 10");
-		Assert.True (source.isPlaying);
+		Assert.Equal (("third", true), (source.clip.name, source.isPlaying));
 		music.pause ();
 		run ("wait 10");
 		Assert.False (source.isPlaying);
