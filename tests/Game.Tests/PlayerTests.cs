@@ -99,10 +99,13 @@ public class PlayerTests : GameTest {
 	[Fact]
 	public void autoTestStartsAZenGameAndSwipesByItself () {
 		relaunch (true);
-		run ("wait 300");
+		// Random swipes chain three hexes now and then: wait for the first that counts.
+		for (int i = 0; i < 1500 && text ("ShiftsLeft") != "6"; i++) {
+			run ("wait 1");
+		}
 		Assert.Equal (3, SettingsManager.initialBombOdds);
 		Assert.NotNull (board ());
-		Assert.NotEqual ("7", text ("ShiftsLeft"));
+		Assert.Equal ("6", text ("ShiftsLeft"));
 		Assert.All (UnityEngine.Object.FindObjectsOfType<Hex> ().Where (plain), h => Assert.Equal (HexType.RED, h.getHexType ()));
 	}
 }
