@@ -65,7 +65,9 @@ public class GamesTests : GameTest {
 			Assert.InRange (int.Parse (text ("ShiftsLeft")), 0, 10);
 		}
 		Assert.Same (above, hexAt (x, 7));
-		Assert.Equal ("0:10", text ("TimerText"));
+		// The clock itself: TimerText is only written every tenth frame.
+		HexManager board = (HexManager)field (gameMaster (), "hexManager");
+		Assert.Equal (10, board.getGameTime ());
 		swipe (chain [1], chain [2]);
 		settle ();
 		Assert.Same (above, hexAt (x, 4));
@@ -74,7 +76,6 @@ public class GamesTests : GameTest {
 		Hex[] removed = redThree (top, 11);
 		touch ("down", removed [2]);
 		touch ("move", removed [1]);
-		object board = field (gameMaster (), "hexManager");
 		setField (board, "lastShift", (long)field (board, "lastShift") - 10000);
 		run ("wait 1");
 		Assert.DoesNotContain (removed, h => h.isSelected ());
