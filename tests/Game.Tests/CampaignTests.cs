@@ -9,10 +9,6 @@ public class CampaignTests : GameTest {
 		return (CampaignManager)field (gameMaster (), "campaignManager");
 	}
 
-	static HexManager board () {
-		return (HexManager)field (gameMaster (), "hexManager");
-	}
-
 	/// <summary>
 	/// Moves the game's clock on by the given seconds.
 	/// </summary>

@@ -119,6 +119,10 @@ public abstract class GameTest : IDisposable {
 		return UnityEngine.Object.FindObjectsOfType<GameMaster> () [0];
 	}
 
+	protected static HexManager board () {
+		return (HexManager)field (gameMaster (), "hexManager");
+	}
+
 	protected static object field (object owner, string name) {
 		return owner.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue (owner);
 	}

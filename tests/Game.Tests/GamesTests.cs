@@ -66,8 +66,7 @@ public class GamesTests : GameTest {
 		}
 		Assert.Same (above, hexAt (x, 7));
 		// The clock itself: TimerText is only written every tenth frame.
-		HexManager board = (HexManager)field (gameMaster (), "hexManager");
-		Assert.Equal (10, board.getGameTime ());
+		Assert.Equal (10, board ().getGameTime ());
 		swipe (chain [1], chain [2]);
 		settle ();
 		Assert.Same (above, hexAt (x, 4));
@@ -76,7 +75,7 @@ public class GamesTests : GameTest {
 		Hex[] removed = redThree (top, 11);
 		touch ("down", removed [2]);
 		touch ("move", removed [1]);
-		setField (board, "lastShift", (long)field (board, "lastShift") - 10000);
+		setField (board (), "lastShift", (long)field (board (), "lastShift") - 10000);
 		run ("wait 1");
 		Assert.DoesNotContain (removed, h => h.isSelected ());
 	}
@@ -100,8 +99,7 @@ public class GamesTests : GameTest {
 		SettingsManager.uraniumOdds = 1;
 		run ("click TimeTrialModeButton");
 		hexAt (4, 0).setHexType (HexType.RED);
-		object board = field (gameMaster (), "hexManager");
-		setField (board, "lastShift", (long)field (board, "lastShift") - 10000);
+		setField (board (), "lastShift", (long)field (board (), "lastShift") - 10000);
 		settle ();
 		Assert.True (hexAt (4, 0).getSpriteType () != SpriteType.URANIUM && hexAt (4, 3) != null);
 		run ("wait 10");

@@ -7,10 +7,6 @@ using Xunit;
 
 public class PlayerTests : GameTest {
 
-	static HexManager board () {
-		return (HexManager)field (gameMaster (), "hexManager");
-	}
-
 	/// <summary>
 	/// Whether the board's clock stands still over a second of frames.
 	/// </summary>
