@@ -31,6 +31,7 @@ namespace Assets {
 
         public void enterMainMenu() {
             paused = false;
+            StopAllCoroutines();
             GetComponent<AudioSource>().clip = mainMenuMusic;
             if (!SettingsManager.music)
                 return;
@@ -57,34 +58,39 @@ namespace Assets {
             AudioClip newClip = this.tracks[ran];
             GetComponent<AudioSource>().clip = newClip;
             GetComponent<AudioSource>().Play();
-            // Each play starts a new coroutine. Calling play again before one finishes leaves more
-            // than one timer pending.
+            // The timer of the track this one replaces is stopped, so only one timer is pending.
+            StopAllCoroutines();
             StartCoroutine(StartMethod(newClip.length));
         }
 
         IEnumerator StartMethod(float clipLength) {
             Debug.LogError("next clip in " + clipLength + " seconds");
-            // Uses real time so the wait ignores Time.timeScale. After the wait, play() returns
-            // early if the music has been paused or stopped.
+            // Uses real time so the wait ignores Time.timeScale. Pausing, stopping or entering the
+            // main menu stops this timer.
             yield return new WaitForSecondsRealtime(clipLength);
             play();
         }
 
         public void pause() {
             this.paused = true;
+            StopAllCoroutines();
             GetComponent<AudioSource>().Pause();
         }
 
         public void resume() {
             this.paused = false;
             GetComponent<AudioSource>().UnPause();
+            // The track timer stopped by pause waits for the rest of the track.
+            if (GetComponent<AudioSource>().isPlaying && GetComponent<AudioSource>().clip != mainMenuMusic)
+                StartCoroutine(StartMethod(GetComponent<AudioSource>().clip.length - GetComponent<AudioSource>().time));
         }
 
         /// <summary>
-        /// Sets paused, so pending track timers do not restart playback.
+        /// Sets paused and stops the pending track timer, so it does not restart playback.
         /// </summary>
         public void stop() {
             this.paused = true;
+            StopAllCoroutines();
             GetComponent<AudioSource>().Stop();
         }
     }

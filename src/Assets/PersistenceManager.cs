@@ -52,9 +52,12 @@ namespace Assets
 		}
 
 		/// <summary>
-		/// An unset volume reads as 0f, not as full volume.
+		/// An unset volume reads as full volume, 1f.
 		/// </summary>
 		public static float getMusicVolume() {
+			if(!PlayerPrefs.HasKey(SETTINGS_MUSIC_VOLUME)) {
+				return 1f;
+			}
 			return getFloat(SETTINGS_MUSIC_VOLUME);
 		}
 		

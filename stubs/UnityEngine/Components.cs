@@ -57,6 +57,13 @@ namespace UnityEngine {
 			get { return playing && !paused && clip != null && Player.realTime - startTime < clip.length; }
 		}
 
+		/// <summary>
+		/// Seconds of the clip played so far.
+		/// </summary>
+		public float time {
+			get { return playing ? (float)((paused ? pauseTime : Player.realTime) - startTime) : 0f; }
+		}
+
 		public void Play () {
 			if (!enabled) {
 				return;

@@ -188,6 +188,10 @@ namespace UnityEngine {
 			}
 		}
 
+		public void StopAllCoroutines () {
+			coroutines.Clear ();
+		}
+
 		internal override Component copyTo (GameObject owner) {
 			MonoBehaviour copy = (MonoBehaviour)base.copyTo (owner);
 			copy.awoken = false;

@@ -50,38 +50,65 @@ public class ComponentTests : GameTest {
 		Assert.False (Object.Instantiate (HexManager.explodePS).GetComponent<AudioSource> ().enabled);
 	}
 
-	[Fact]
-	public void musicPlaysRandomTracksOneAfterAnotherAndPausesResumesStopsAndGreetsTheMainMenu () {
-		PlayerPrefs.SetFloat ("s_mv", 0.4f);
+	static MusicManager musicPlayer () {
 		GameObject player = new GameObject ("MusicPlayer");
-		AudioSource source = player.AddComponent<AudioSource> ();
+		player.AddComponent<AudioSource> ();
 		MusicManager music = player.AddComponent<MusicManager> ();
-		music.tracks = new List<AudioClip> { new AudioClip ("first", 0.1f), new AudioClip ("second", 0.1f) };
 		music.mainMenuMusic = new AudioClip ("menu", 60f);
 		run ("wait 1");
-		Assert.Equal (0.4f, source.volume);
+		return music;
+	}
 
+	[Fact]
+	public void musicPlaysRandomTracksOneAfterAnotherAndPausesResumesStopsAndGreetsTheMainMenu () {
+		MusicManager music = musicPlayer ();
+		AudioSource source = music.GetComponent<AudioSource> ();
+		// With no stored volume the music plays at full volume.
+		Assert.Equal (1f, source.volume);
+		PlayerPrefs.SetFloat ("s_mv", 0.4f);
+		Assert.Equal (0.4f, musicPlayer ().GetComponent<AudioSource> ().volume);
+
+		music.tracks = new List<AudioClip> { new AudioClip ("first", 0.1f), new AudioClip ("second", 0.1f) };
 		music.startMusic ();
 		Assert.Contains (source.clip, music.tracks);
-		// The next track is long, so no clip ends while it is paused and resumed.
-		music.tracks = new List<AudioClip> { new AudioClip ("third", 60f) };
+		music.tracks = new List<AudioClip> { new AudioClip ("third", 1f) };
 		run ("wait 10");
 		Assert.Equal (("third", true), (source.clip.name, source.isPlaying));
+		// Paused past the time it had left, the track goes on after the pause and the next one
+		// follows its end.
 		music.pause ();
-		run ("wait 10");
+		music.tracks = new List<AudioClip> { new AudioClip ("fourth", 60f) };
+		run ("wait 40");
 		Assert.False (source.isPlaying);
 		music.resume ();
-		Assert.True (source.isPlaying);
+		Assert.Equal (("third", true), (source.clip.name, source.isPlaying));
+		for (int i = 0; i < 150 && source.clip.name == "third"; i++) {
+			run ("wait 1");
+		}
+		Assert.Equal (("fourth", true), (source.clip.name, source.isPlaying));
+
+		// The timer of a stopped track does not cut short the track started next.
+		music.tracks = new List<AudioClip> { new AudioClip ("brief", 0.1f) };
+		music.startMusic ();
 		music.stop ();
-		run ("wait 10");
 		Assert.False (source.isPlaying);
+		music.tracks = new List<AudioClip> { new AudioClip ("long", 60f) };
+		music.startMusic ();
+		music.tracks = new List<AudioClip> { new AudioClip ("other", 60f) };
+		run ("wait 10");
+		Assert.Equal (("long", true), (source.clip.name, source.isPlaying));
+		music.stop ();
 
 		SettingsManager.music = false;
 		music.enterMainMenu ();
 		Assert.Equal (("menu", false), (source.clip.name, source.isPlaying));
 		SettingsManager.music = true;
+		// Nor does it replace the main menu's music.
+		music.tracks = new List<AudioClip> { new AudioClip ("brief", 0.1f) };
+		music.startMusic ();
 		music.enterMainMenu ();
-		Assert.True (source.isPlaying);
+		run ("wait 10");
+		Assert.Equal (("menu", true), (source.clip.name, source.isPlaying));
 		music.setBaseVolume (0.7f);
 		Assert.Equal (0.7f, source.volume);
 	}
