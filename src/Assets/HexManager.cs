@@ -583,7 +583,7 @@ namespace Assets {
                 }
                 if (touchesHex) {
                     HashSet<Hex> area = new HashSet<Hex>();
-                    area.UnionWith(neighbors);
+                    area.Add(h);
                     HashSet<Hex> ring = new HashSet<Hex>();
                     foreach (Hex inner in area) {
                         ring.UnionWith(this.activeGrid.getNeighbors(inner));

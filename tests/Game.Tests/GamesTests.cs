@@ -104,6 +104,13 @@ public class GamesTests : GameTest {
 		Assert.True (hexAt (4, 0).getSpriteType () != SpriteType.URANIUM && hexAt (4, 3) != null);
 		run ("wait 10");
 		Assert.Equal ("4 floors", text ("Score"));
+
+		// Uranium clears what lies within two steps: itself, its 6 neighbours and the 12 beyond.
+		settle ();
+		Hex uranium = hexAt (4, 7);
+		uranium.initializeUranium (board (), null);
+		Assert.True (board ().checkBomb (uranium));
+		Assert.Equal (19, Object.FindObjectsOfType<Hex> ().Count (h => h.isDeleting ()));
 	}
 
 	/// <summary>
