@@ -58,6 +58,9 @@ namespace Assets{
             fallingHexes = new List<Hex>();
             bombs = new List<Hex>();
             swipesPerShift = BASE_SWIPES_PER_SHIFT;
+            swipeCount = 0;
+            midSwipe = false;
+            actionFlag = ActionFlag.NONE;
             gameState = GameState.READY;
             Application.targetFrameRate = 15;
         }

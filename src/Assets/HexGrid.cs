@@ -64,6 +64,10 @@ namespace Assets{
                 return false;
             }
             removeHex(h);
+            // A tile displaced from the cell loses its map entry too.
+            if (hexGrid[gridPos.x, gridPos.y] != null){
+                hexPosMap.Remove(hexGrid[gridPos.x, gridPos.y]);
+            }
             hexPosMap[h] = gridPos;
             hexGrid[gridPos.x, gridPos.y] = h;
             return true;

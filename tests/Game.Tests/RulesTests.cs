@@ -60,6 +60,11 @@ public class RulesTests {
 		Assert.Equal (new List<Hex> { hexes [2, 2], hexes [2, 0], hexes [1, 1], hexes [3, 1], hexes [1, 0], hexes [3, 0] }, grid.getNeighbors (2, 1));
 		Assert.Equal (new List<Hex> { hexes [0, 1], hexes [1, 0] }, grid.getNeighbors (0, 0));
 		Assert.Equal (new List<Hex> { hexes [3, 2], hexes [2, 3] }, grid.getNeighbors (3, 3));
+
+		// Removing a tile displaced by a move leaves the tile that moved into its cell.
+		grid.updateGrid (hexes [0, 0], new GridPosition (1, 1));
+		grid.removeHex (hexes [1, 1]);
+		Assert.Same (hexes [0, 0], grid.getHex (1, 1));
 	}
 
 	[Fact]
@@ -78,5 +83,12 @@ public class RulesTests {
 			Assert.Equal (new List<ActionFlag> { ActionFlag.CHECKGAMEOVER, ActionFlag.CHECKGAMEOVER, third }, flags);
 			Assert.Equal (GameState.READY, events.gameState);
 		}
+
+		HexEventManager reset = new HexEventManager (GameMode.ZEN, null);
+		reset.startSwipe ();
+		reset.endSwipe (new List<Hex> ());
+		reset.endFall (null);
+		reset.reset ();
+		Assert.Equal ((7, ActionFlag.NONE), (reset.getSwipesUntilShift (), reset.getActionFlag ()));
 	}
 }
