@@ -13,10 +13,10 @@ public class DestroyAfter : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Once elapsed frame time passes destroyTime, this component removes itself.
+		// Once elapsed frame time passes destroyTime, the game object is destroyed.
 		curTime += Time.deltaTime;
 		if (curTime > destroyTime) {
-			Destroy (this);
+			Destroy (gameObject);
 		}
 	}
 }

@@ -20,7 +20,7 @@ public class FullScreenImage : MonoBehaviour {
 		// The current scale counts as the image size, so one axis becomes exactly the screen size
 		// and the other keeps its ratio. For example, (10,5) on a 20x40 screen becomes (80,40).
 		Vector2 textureSize = gameObject.transform.localScale;
-		Vector2 targetScale = transform.localScale;
+		Vector3 targetScale = transform.localScale;
 		if (worldScreenSize.x >= worldScreenSize.y) {
 			targetScale *= worldScreenSize.x / textureSize.x;
 		} else {

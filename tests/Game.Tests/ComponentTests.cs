@@ -116,22 +116,24 @@ public class ComponentTests : GameTest {
 	[Fact]
 	public void smallComponentsTimeOutTurnAndFillTheScreen () {
 		GameObject g = new GameObject ("Components");
-		g.AddComponent<DestroyAfter> ().destroyTime = 0.2f;
+		GameObject timedOut = new GameObject ("TimedOut");
+		timedOut.AddComponent<DestroyAfter> ().destroyTime = 0.2f;
 		TimedDelete timed = g.AddComponent<TimedDelete> ();
 		timed.deleteTime = 0.2f;
 		HexAnimation spin = g.AddComponent<HexAnimation> ();
 		run ("wait 3");
 		Assert.False (timed.timeToDelete ());
-		Assert.NotNull (g.GetComponent<DestroyAfter> ());
+		Assert.True (timedOut != null);
 		Assert.Equal (0f, g.transform.eulerAngles.z);
 		spin.setState (true);
 		run ("wait 10");
 		Assert.True (timed.timeToDelete ());
-		Assert.Null (g.GetComponent<DestroyAfter> ());
+		Assert.True (timedOut == null);
 		Assert.Equal (3f, g.transform.eulerAngles.z, 3);
 
 		Transform background = Object.FindObjectsOfType<FullScreenImage> () [0].transform;
 		Assert.Equal (2f * Camera.main.orthographicSize, background.localScale.y, 3);
+		Assert.NotEqual (0f, background.localScale.z);
 	}
 
 	[Fact]
