@@ -282,7 +282,7 @@ public class GameMaster : MonoBehaviour {
 
 				Vector2 screenTouchPosition = Input.mousePosition;
 
-				lastMousePos = screenTouchPosition;
+				lastMousePos = cam.ScreenToWorldPoint (screenTouchPosition);
 
 				// When any touch exists, its position replaces the mouse position.
 				if (Input.touchCount > 0) {

@@ -31,7 +31,7 @@ namespace Assets{
             if (!availableObjects.ContainsKey(t)){
                 availableObjects[t] = new LinkedList<Hex>();
             }
-            if (availableObjects[t].Count > MAX_PER_TYPE){
+            if (availableObjects[t].Count >= MAX_PER_TYPE){
                 return false;
             }
             availableObjects[t].AddFirst(h);
