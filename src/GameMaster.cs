@@ -234,11 +234,11 @@ public class GameMaster : MonoBehaviour {
 		// way from testStart to testEnd.
 		if (AUTO_TEST && hexManager != null) {
 			if (!testSwipe) {
-				testStart.x = (float)(UnityEngine.Random.Range (-30, 30));
-				testStart.y = (float)(UnityEngine.Random.Range (-40, 0));
+				testStart.x = UnityEngine.Random.Range (-30, 30);
+				testStart.y = UnityEngine.Random.Range (-40, 0);
 
-				testEnd.x = (float)(UnityEngine.Random.Range (-30, 30));
-				testEnd.y = (float)(UnityEngine.Random.Range (-40, 0));
+				testEnd.x = UnityEngine.Random.Range (-30, 30);
+				testEnd.y = UnityEngine.Random.Range (-40, 0);
 
 				hexManager.startSwipe (testStart);
 				testLambda = 1f;
@@ -314,9 +314,9 @@ public class GameMaster : MonoBehaviour {
 				}
 
 				if (Input.GetMouseButtonUp (0) && hexManager.isSwiping ()) {
-					int processedRotations = hexManager.endSwipe ();
-					if (processedRotations > 0) {
-						newHexesSwiped += processedRotations;
+					int swipedHexes = hexManager.endSwipe ();
+					if (swipedHexes > 0) {
+						newHexesSwiped += swipedHexes;
 						// Swipe totals are saved in batches, and smaller remainders wait for
 						// quitGame.
 						if (newHexesSwiped > 100) {
@@ -423,25 +423,25 @@ public class GameMaster : MonoBehaviour {
 		// Runs every tenth frame. Ten frames in 333 ms print 10000/333 = 30 fps.
 		if (frame % 10 == 0) {
 			if (SettingsManager.showFPS) {
-				long lastFrameTime3 = getCurrentTimeMillis ();
+				long now = getCurrentTimeMillis ();
 
-				int timeCalc = (int)(lastFrameTime3 - lastFrameTime10);
+				int elapsedMillis = (int)(now - lastFrameTime10);
 
-				uiManager.printFrameRate (10000/timeCalc);
+				uiManager.printFrameRate (10000/elapsedMillis);
 
-				lastFrameTime10 = lastFrameTime3;
+				lastFrameTime10 = now;
 			}
 
 			if (hexManager != null) {
 				// Levels with a target time show the time left, clamped at 0. Other games show
 				// elapsed seconds.
 				if (campaignManager != null && gameMode == GameMode.CAMPAIGN && campaignManager.getLevelParams().getTargetTime() != 0) {
-					int tempTime = campaignManager.getLevelParams().getTargetTime () - hexManager.getGameTime ();
-					if (tempTime < 0) {
-						tempTime = 0;
+					int timeLeft = campaignManager.getLevelParams().getTargetTime () - hexManager.getGameTime ();
+					if (timeLeft < 0) {
+						timeLeft = 0;
 					}
 
-					uiManager.updateGameTime(tempTime);
+					uiManager.updateGameTime(timeLeft);
 				} else {
 					uiManager.updateGameTime(hexManager.getGameTime ());
 				}
