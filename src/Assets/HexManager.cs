@@ -137,8 +137,7 @@ namespace Assets {
             }
             long now = GameMaster.getCurrentTimeMillis();
             long msDif = (now - startTime);
-            int toReturn = ((int)msDif) / 1000;
-            return toReturn;
+            return ((int)msDif) / 1000;
         }
 
         private void initialize(int width, int height) {
@@ -346,7 +345,7 @@ namespace Assets {
             for (int y = minYGuess; y <= maxYGuess; y++) {
                 for (int x = minXGuess; x <= maxXGuess; x++) {
                     Vector2 currentCenter = this.hexBuilder.getHexCenter(x, y);
-                    float dist = ((worldPos - currentCenter)).magnitude;
+                    float dist = (worldPos - currentCenter).magnitude;
                     if (dist < closestDist) {
                         closestDist = dist;
                         closestHex = new GridPosition(x, y);
@@ -375,7 +374,7 @@ namespace Assets {
             for (int y = minYGuess; y <= maxYGuess; y++) {
                 for (int x = minXGuess; x <= maxXGuess; x++) {
                     Vector2 currentCenter = this.hexBuilder.getHexCenter(x, y);
-                    float dist = ((position - currentCenter)).magnitude;
+                    float dist = (position - currentCenter).magnitude;
                     if (dist < closestDist) {
                         closestDist = dist;
                         closestHex = this.activeGrid.getHex(x, y);
@@ -441,18 +440,18 @@ namespace Assets {
                             fallingGrid.updateGrid(hexToDropActive, newPos);
                             eventManager.startFall(hexToDropActive);
                         } else if (hexToDropActive != null && hexToDropFalling != null) {
-                            GridPosition activeY = activeGrid.getPosition(hexToDropActive);
-                            GridPosition fallingY = fallingGrid.getPosition(hexToDropFalling);
+                            GridPosition activePos = activeGrid.getPosition(hexToDropActive);
+                            GridPosition fallingPos = fallingGrid.getPosition(hexToDropFalling);
                             // When a column holds both kinds above the gap, the one with the lower
                             // y is dropped. It is the closer one for the scan order used here.
-                            if (activeY.y < fallingY.y) {
+                            if (activePos.y < fallingPos.y) {
                                 if (hexToDropActive.isSelected())
                                     return;
                                 hexToDropActive.drop(hexBuilder.getHexCenter(x, yPos));
                                 this.activeGrid.removeHex(hexToDropActive);
                                 fallingGrid.updateGrid(hexToDropActive, newPos);
                                 eventManager.startFall(hexToDropActive);
-                            } else if (fallingY.y < activeY.y) {
+                            } else if (fallingPos.y < activePos.y) {
                                 hexToDropFalling.drop(hexBuilder.getHexCenter(x, yPos));
                                 fallingGrid.updateGrid(hexToDropFalling, newPos);
                             }
@@ -505,11 +504,10 @@ namespace Assets {
             this.activeGrid.removeHex(h);
 
 
-            bool retainedInPS = false;
-            // The game-object manager may keep the object, for example for its particle effect.
-            // Only objects it does not keep are destroyed here.
-            retainedInPS = hexBuilder.hexGameObjectManager.retainHex(h);
-            if (!retainedInPS) {
+            // The game-object manager may keep the object for reuse. Only objects it does not keep
+            // are destroyed here.
+            bool retained = hexBuilder.hexGameObjectManager.retainHex(h);
+            if (!retained) {
                 GameObject.Destroy(h.gameObject);
             }
 
