@@ -117,7 +117,7 @@ namespace Assets
 		// 0, 0 is at the leftmost hex in the middle row
 		public Vector2 getWorldPos ()
 		{
-			return (Vector2)gameObject.transform.position;
+			return gameObject.transform.position;
 		}
 		
 		public HexType getHexType() {
@@ -229,8 +229,7 @@ namespace Assets
 					delayFrames--;
 				} else {
 					
-					float tmp = Time.deltaTime;
-					deletingTime += tmp;
+					deletingTime += Time.deltaTime;
 	
 					// Linear shrink over 0.2 seconds, e.g. at 0.1 seconds the hex is half its base
 					// scale; clamping stops the scale going negative.
@@ -274,13 +273,13 @@ namespace Assets
 		}
 		
 		public bool checkBomb() {
-			bool hasClicked = hexManager.checkBomb(this);
+			bool exploded = hexManager.checkBomb(this);
 			
-			if (hasClicked) {
+			if (exploded) {
 				explodeBomb();
 			}
 			
-			return hasClicked;
+			return exploded;
 		}
 		
 		public void explodeBomb() {
