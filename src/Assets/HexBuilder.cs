@@ -36,7 +36,7 @@ namespace Assets
 
         public Hex createHex(Vector2 hexWorldPos)
         {
-            GameObject newHex = (GameObject)GameObject.Instantiate(hexPrefab);
+            GameObject newHex = GameObject.Instantiate(hexPrefab);
             newHex.transform.position = hexWorldPos;
             newHex.transform.localScale = BASE_HEX_SCALE;
 
@@ -48,7 +48,7 @@ namespace Assets
 
         public Hex createBomb(Vector2 hexWorldPos)
         {
-            GameObject newBomb = (GameObject)GameObject.Instantiate(bombPrefab);
+            GameObject newBomb = GameObject.Instantiate(bombPrefab);
             newBomb.transform.position = hexWorldPos;
 
             Hex hexComponent = newBomb.GetComponent<Hex>();
@@ -60,7 +60,7 @@ namespace Assets
 
         public Hex createUranium(Vector2 hexWorldPos)
         {
-            GameObject newUranium = (GameObject)GameObject.Instantiate(uraniumPrefab);
+            GameObject newUranium = GameObject.Instantiate(uraniumPrefab);
             newUranium.transform.position = hexWorldPos;
 
             Hex hexComponent = newUranium.GetComponent<Hex>();
