@@ -400,11 +400,11 @@ namespace Assets
 		private void updateStatistics () 
 		{	
 			int swipedHexes = persistenceManager.getTotalSwipedHexes ();
-			int burnedHexes = persistenceManager.getTotalBombsExploded ();
+			int bombsExploded = persistenceManager.getTotalBombsExploded ();
 			int totalDig = persistenceManager.getTotalDigDistance ();
 
 			// Three lines: swiped hexes, exploded bombs, total floors dug.
-			string text = swipedHexes + "\n" + burnedHexes + "\n" + totalDig + " floors";
+			string text = swipedHexes + "\n" + bombsExploded + "\n" + totalDig + " floors";
 			statisticsPanel.transform.GetChild (4).GetChild (1).GetComponent<Text> ().text = text;
 
 			int zenDig = persistenceManager.getDeepestDug (GameMode.ZEN);
