@@ -60,10 +60,10 @@ namespace Assets {
             GetComponent<AudioSource>().Play();
             // The timer of the track this one replaces is stopped, so only one timer is pending.
             StopAllCoroutines();
-            StartCoroutine(StartMethod(newClip.length));
+            StartCoroutine(playNextTrackAfter(newClip.length));
         }
 
-        IEnumerator StartMethod(float clipLength) {
+        IEnumerator playNextTrackAfter(float clipLength) {
             Debug.LogError("next clip in " + clipLength + " seconds");
             // Uses real time so the wait ignores Time.timeScale. Pausing, stopping or entering the
             // main menu stops this timer.
@@ -82,7 +82,7 @@ namespace Assets {
             GetComponent<AudioSource>().UnPause();
             // The track timer stopped by pause waits for the rest of the track.
             if (GetComponent<AudioSource>().isPlaying && GetComponent<AudioSource>().clip != mainMenuMusic)
-                StartCoroutine(StartMethod(GetComponent<AudioSource>().clip.length - GetComponent<AudioSource>().time));
+                StartCoroutine(playNextTrackAfter(GetComponent<AudioSource>().clip.length - GetComponent<AudioSource>().time));
         }
 
         /// <summary>
