@@ -35,9 +35,7 @@ namespace Assets {
 		}
 
 		public static string getAdId() {
-			string platformId = "unexpected_platform";
-			platformId = AdManager.admobId;
-			return platformId;
+			return AdManager.admobId;
 		}
 
 		/// <summary>
